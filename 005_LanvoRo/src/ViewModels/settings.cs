@@ -1,0 +1,9 @@
+namespace LanvoRo.ViewModels
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class settings
+    {
+    }
+}
