@@ -1,0 +1,11 @@
+namespace TeldaLin.Assist.Core
+{
+    public enum IssueSeverity
+    {
+        Repaired,
+        Information,
+        Warning,
+        Error,
+        InternalQA
+    }
+}

@@ -1,0 +1,17 @@
+namespace TeldaLin.Assist.Client.Utilities
+{
+    public enum TaskType
+    {
+        Install,
+        PreInstall,
+        Uninstall,
+        PreUninstall,
+        Modify,
+        Repair,
+        RepairDatabase,
+        RestoreDatabasePwd,
+        SetFactoryDefault,
+        SupportFile,
+        SysPreControl
+    }
+}
