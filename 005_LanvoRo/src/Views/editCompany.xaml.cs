@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using LanvoRo.Views;
 using LanvoRo.Repositories;
-using ObveBex.Jeopardy.Repositories;
 using ObveBex.Models;
 
 
