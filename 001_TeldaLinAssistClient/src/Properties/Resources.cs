@@ -1,5 +1,27 @@
 namespace TeldaLin.Assist.Client.Properties
 {
-    // SHELL: to be replaced by the real resources.
-    internal class Resources { internal static System.Drawing.Bitmap Galbemex_Logo_Red { get { return null; } } }
+    /// <summary>
+    /// The images in Resources.resx.
+    /// </summary>
+    internal class Resources
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (object.ReferenceEquals(resourceMan, null))
+                {
+                    resourceMan = new global::System.Resources.ResourceManager("TeldaLin.Assist.Client.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        internal static global::System.Drawing.Bitmap Galbemex_Logo_Red
+        {
+            get { return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("Galbemex_Logo_Red"))); }
+        }
+    }
 }
