@@ -57,9 +57,9 @@ namespace TeldaLin.Assist.Client
                     string executablePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
                     // Change logo on top if file exists
-                    if (File.Exists(executablePath + "\\" + Settings.Default.BrandBanner) == true)
+                    if (File.Exists(Path.Combine(executablePath, Settings.Default.BrandBanner)) == true)
                     {
-                        bannerPictureBox.Load(executablePath + "\\" + Settings.Default.BrandBanner);
+                        bannerPictureBox.Load(Path.Combine(executablePath, Settings.Default.BrandBanner));
                         bannerPictureBox.Visible = true;
                         // The designer gives the banner a height of 85, so the container slot
                         // shifts by the difference. A 120-pixel image gives a diff of 35: the
@@ -72,7 +72,7 @@ namespace TeldaLin.Assist.Client
                     }
                     else
                     {
-                        Logger.LogError("Error loading banner. {0} does not exist.", executablePath + "\\" + Settings.Default.BrandBanner);
+                        Logger.LogError("Error loading banner. {0} does not exist.", Path.Combine(executablePath, Settings.Default.BrandBanner));
                     }
 
                     // Change title

@@ -1,6 +1,16 @@
 using System.Windows.Forms;
+
 namespace TeldaLin.Assist.Client.GUI
 {
-    // SHELL: to be replaced by the real control.
-    public partial class LoadingScreen : UserControl { }
+    /// <summary>
+    /// Shown while the task loader looks for tasks.
+    /// </summary>
+    public partial class LoadingScreen : UserControl
+    {
+        public LoadingScreen()
+        {
+            InitializeComponent();
+            this.waitingLabel.Text = Texts.ProgressWaiting;
+        }
+    }
 }
