@@ -3,11 +3,9 @@ using System.IO;
 using System.Windows.Forms;
 using System.Security.Principal;
 
-using TeldaLin.Assist.Client.Utilities.Package;
 using TeldaLin.Assist.Core;
 using TeldaLin.Assist.Client.Utilities.Misc;
 using TeldaLin.Assist.Client.Utilities;
-using TeldaLin.Assist.Client.Utilities.Test;
 
 using SMO = Microsoft.SqlServer.Management.Smo;
 

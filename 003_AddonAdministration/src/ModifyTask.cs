@@ -4,7 +4,6 @@ using System.Linq;
 
 using Microsoft.Win32;
 
-using TeldaLin.Assist.Client.Utilities.Package;
 using TeldaLin.Assist.Client.Utilities;
 using TeldaLin.Assist.Core;
 using System.IO;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.IO;
 
-using TeldaLin.Assist.Client.Utilities.Package;
 using TeldaLin.Assist.Core;
 using TeldaLin.Assist.Client.Utilities.Misc;
 using TeldaLin.Assist.Client.Utilities;

@@ -1,8 +1,8 @@
 using System;
 
-using TeldaLin.Assist.Client.Utilities.Package;
 using TeldaLin.Assist.Core;
 using TeldaLin.Assist.Client.Utilities;
+using TeldaLin.Assist.Client.Utilities.Misc;
 
 namespace Addon.Administration
 {

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
-using TeldaLin.Assist.Client.Utilities.Package;
 using TeldaLin.Assist.Client.Utilities;
 using TeldaLin.Assist.Core;
 

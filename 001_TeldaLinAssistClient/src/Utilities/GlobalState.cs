@@ -1,5 +1,6 @@
 using System.Globalization;
 using TeldaLin.Assist.Core;
+using TeldaLin.Assist.Core.SupportFile;
 
 namespace TeldaLin.Assist.Client.Utilities
 {
@@ -10,6 +11,7 @@ namespace TeldaLin.Assist.Client.Utilities
     {
         private static readonly GlobalState instance = new GlobalState();
         private readonly Results results = new Results();
+        private readonly SupportFileCollector supportFile = new SupportFileCollector();
 
         public static GlobalState Instance
         {
@@ -29,6 +31,11 @@ namespace TeldaLin.Assist.Client.Utilities
         public Results Results
         {
             get { return results; }
+        }
+
+        public SupportFileCollector SupportFile
+        {
+            get { return supportFile; }
         }
 
         public ITask SelectedTask { get; set; }
