@@ -19,6 +19,9 @@ namespace Addon.Administration
     {
         private const string AppPaths = @"Microsoft\Windows\CurrentVersion\App Paths\";
 
+        // The ANSI code page as Windows writes ini files; where that is UTF-8, without a BOM.
+        private static readonly Encoding IniEncoding = Encoding.Default is UTF8Encoding ? new UTF8Encoding(false) : Encoding.Default;
+
         protected AdministrationBaseTask()
         {
             ProductName = AdmSettings.Default.ProductName;
@@ -232,7 +235,7 @@ namespace Addon.Administration
             if (File.Exists(fileName))
             {
                 bool inSection = false;
-                foreach (string line in File.ReadAllLines(fileName, Encoding.Default))
+                foreach (string line in File.ReadAllLines(fileName, IniEncoding))
                 {
                     string text = line.Trim();
                     if (text.StartsWith("["))
@@ -257,7 +260,7 @@ namespace Addon.Administration
         {
             try
             {
-                var lines = new List<string>(File.Exists(fileName) ? File.ReadAllLines(fileName, Encoding.Default) : new string[0]);
+                var lines = new List<string>(File.Exists(fileName) ? File.ReadAllLines(fileName, IniEncoding) : new string[0]);
                 int sectionLine = lines.FindIndex(l => l.Trim().StartsWith("[") && l.Trim().TrimEnd(']').Substring(1).Trim().Equals(section, StringComparison.OrdinalIgnoreCase));
                 if (sectionLine < 0)
                 {
@@ -286,7 +289,7 @@ namespace Addon.Administration
                         lines.Insert(insertAt, key + "=" + value);
                     }
                 }
-                File.WriteAllLines(fileName, lines.ToArray(), Encoding.Default);
+                File.WriteAllLines(fileName, lines.ToArray(), IniEncoding);
                 return true;
             }
             catch (Exception e)

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using Microsoft.Win32;
 using TeldaLin.Assist.Client.Utilities;
@@ -52,10 +53,10 @@ namespace TeldaLin.Assist.Core.SupportFile
             foreach (string name in key.GetValueNames())
             {
                 object value = key.GetValue(name);
-                string shown = value is string[] ? string.Join("\\0", (string[])value) : value is byte[] ? BitConverter.ToString((byte[])value) : Convert.ToString(value);
-                text.AppendFormat("\"{0}\"=\"{1}\"\r\n", name == string.Empty ? "@" : name, shown);
+                string shown = value is int ? string.Format("dword:{0:x8}", value) : value is string[] ? "\"" + string.Join("\\0", (string[])value) + "\"" : value is byte[] ? "hex:" + BitConverter.ToString((byte[])value).Replace('-', ',') : "\"" + value + "\"";
+                text.AppendFormat("{0}={1}\r\n", name == string.Empty ? "@" : "\"" + name + "\"", shown);
             }
-            WriteEntry("Registry/" + EntryName(key.Name) + ".reg", Encoding.Unicode.GetBytes(text.ToString()));
+            WriteEntry("Registry/" + EntryName(key.Name) + ".reg", Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes(text.ToString())).ToArray());
         }
 
         /// <summary>
