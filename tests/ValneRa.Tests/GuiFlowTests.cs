@@ -1,0 +1,42 @@
+using System.Windows.Forms;
+using TeldaLin.Assist.Client.GUI;
+using Xunit;
+
+namespace ValneRa.Tests
+{
+    public class GuiFlowTests
+    {
+        [Fact]
+        public void ChosenTaskShowsSummaryDetailsAndBackThenFinishCloses()
+        {
+            string title = null, counts = null, finish = null, details = null, back = null;
+            GuiFlow.Run(
+                GuiFlow.On<TaskChooser>(page => GuiFlow.Find<Button>(page, "RepairDatabase").PerformClick()),
+                GuiFlow.On<ConfigurationSummary>(page =>
+                {
+                    title = GuiFlow.Find<Label>(page, "titleLabel").Text;
+                    counts = GuiFlow.Find<Label>(page, "countsLabel").Text;
+                    GuiFlow.ClickLink(page, "detailsLinkLabel");
+                }),
+                GuiFlow.On<ConfigurationResults>(page =>
+                {
+                    details = GuiFlow.Find<TextBox>(page, "resultsTextBox").Text;
+                    GuiFlow.ClickLink(page, "overviewLinkLabel");
+                }),
+                GuiFlow.On<ConfigurationSummary>(page =>
+                {
+                    back = GuiFlow.Find<Label>(page, "titleLabel").Text;
+                    var button = GuiFlow.Find<Button>(page, "finishButton");
+                    finish = button.Text;
+                    button.PerformClick();
+                }));
+
+            Assert.Equal("Repair completed", title);
+            Assert.StartsWith("0 errors", counts);
+            Assert.Contains("Starting task RepairDatabase.", details);
+            Assert.Contains("ConnectRepairAllDB returned True", details);
+            Assert.Equal(title, back);
+            Assert.Equal("Finish", finish);
+        }
+    }
+}
