@@ -19,7 +19,7 @@ namespace ValneRa.Tests
     // host's folder, so the plug-in is placed there for the run.
     static class GuiFlow
     {
-        public static ApplicationSettingsBase Settings = (ApplicationSettingsBase)typeof(MainForm).Assembly
+        public static readonly ApplicationSettingsBase Settings = (ApplicationSettingsBase)typeof(MainForm).Assembly
             .GetType("TeldaLin.Assist.Client.Properties.Settings").GetProperty("Default").GetValue(null);
 
         // Mono's WindowsFormsSynchronizationContext posts to a control of the first UI thread, so every
@@ -39,7 +39,6 @@ namespace ValneRa.Tests
         {
             string product = Path.Combine(Path.GetTempPath(), "valnera-gui-" + Guid.NewGuid().ToString("N"));
             string plugin = Path.Combine(Application.StartupPath, "Addon.Administration.dll");
-            bool placed = !File.Exists(plugin);
             Exception error = null;
             int step = 0;
             bool closed = false;
@@ -47,8 +46,7 @@ namespace ValneRa.Tests
             try
             {
                 Installer(product);
-                if (placed)
-                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Addon.Administration.dll"), plugin);
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Addon.Administration.dll"), plugin, true);
                 work.Add(() =>
                 {
                     try
@@ -98,8 +96,7 @@ namespace ValneRa.Tests
             }
             finally
             {
-                if (placed)
-                    File.Delete(plugin);
+                File.Delete(plugin);
                 Installer(product, "--remove");
             }
         }

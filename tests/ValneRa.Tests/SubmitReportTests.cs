@@ -70,7 +70,9 @@ namespace ValneRa.Tests
 
             string[] files = Directory.GetFiles(reports);
             Assert.Single(files);
-            Assert.StartsWith("SUMMARY REPORT", File.ReadAllText(files[0]));
+            string report = File.ReadAllText(files[0]);
+            Assert.StartsWith("SUMMARY REPORT", report);
+            Assert.Contains("Task:: RepairDatabase", report);
         }
 
         [Fact]
