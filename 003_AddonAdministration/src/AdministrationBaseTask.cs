@@ -197,12 +197,11 @@ namespace Addon.Administration
 
         /// <summary>
         /// Registers the product's COM server: smi32.exe, and on 64-bit Windows smi64.exe, from the
-        /// program folder with /regserver.
+        /// shared Galbemex Smi folder (where PreUninstallTask unregisters it) with /regserver.
         /// </summary>
         public void RegisterSmi()
         {
-            string ignore = "", program = "";
-            GetRegistryPaths(ref ignore, ref program, ref ignore, ref ignore);
+            string program = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Galbemex Smi\";
             var servers = new List<string> { "smi32.exe" };
             if (SystemUtility.IsWow64())
             {

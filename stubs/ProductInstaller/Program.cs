@@ -145,7 +145,8 @@ internal static class Program
 
     private static void Remove(string root)
     {
-        bool installed = false;
+        // The product's uninstall may already have removed its App Paths key.
+        bool installed = Directory.Exists(root + "Program");
         foreach (string exe in Products.Values.Select(names => names[0]))
         {
             using (RegistryKey key = Software32().OpenSubKey(AppPaths + exe))
@@ -172,6 +173,13 @@ internal static class Program
                 }
 
                 DeleteIfEmpty(Software64(), SqlInstanceNames, SqlServer + @"\Instance Names", SqlServer);
+                // The service states the SMO stand-in keeps for the instance.
+                foreach (string service in new[] { @"SYSTEM\CurrentControlSet\Services\MSSQL$GALBEMEX", @"SYSTEM\CurrentControlSet\Services\SQLBrowser" })
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(service, false);
+                }
+
+                DeleteIfEmpty(Registry.LocalMachine, @"SYSTEM\CurrentControlSet\Services", @"SYSTEM\CurrentControlSet", "SYSTEM");
                 Console.WriteLine("Removed SQL Server instance GALBEMEX");
             }
         }
