@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Configuration;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -34,10 +33,26 @@ namespace ValneRa.Tests
             thread.Start();
         }
 
+        // Runs a piece that shows windows on the UI thread, and waits for it.
+        public static void OnUiThread(Action act)
+        {
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            work.Add(() =>
+            {
+                try { act(); }
+                catch (Exception x) { error = x; }
+                done.Set();
+            });
+            done.Wait();
+            if (error != null)
+                throw new Exception("UI thread work failed", error);
+        }
+
         // Each step polls the form and returns true once it has acted; the form must then close.
         public static void Run(params Func<MainForm, bool>[] steps)
         {
-            string product = Path.Combine(Path.GetTempPath(), "valnera-gui-" + Guid.NewGuid().ToString("N"));
+            ProductLayout product = null;
             string plugin = Path.Combine(Application.StartupPath, "Addon.Administration.dll");
             Exception error = null;
             int step = 0;
@@ -45,8 +60,8 @@ namespace ValneRa.Tests
             var done = new ManualResetEventSlim();
             try
             {
-                Installer(product);
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Addon.Administration.dll"), plugin, true);
+                product = new ProductLayout("");
+                File.Copy(Path.Combine(ProductLayout.Bin, "ValneRa", "Addon.Administration.dll"), plugin, true);
                 work.Add(() =>
                 {
                     try
@@ -97,17 +112,9 @@ namespace ValneRa.Tests
             finally
             {
                 File.Delete(plugin);
-                Installer(product, "--remove");
+                if (product != null)
+                    product.Dispose();
             }
-        }
-
-        static void Installer(string folder, params string[] options)
-        {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../bin/stubs/ProductInstaller.exe");
-            var p = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" {2}", exe, folder, string.Join(" ", options))) { UseShellExecute = false });
-            p.WaitForExit();
-            if (p.ExitCode != 0)
-                throw new Exception("ProductInstaller failed: " + p.ExitCode);
         }
 
         public static T Page<T>(MainForm form) where T : Control
