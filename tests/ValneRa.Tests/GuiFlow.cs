@@ -61,7 +61,8 @@ namespace ValneRa.Tests
             try
             {
                 product = new ProductLayout("");
-                File.Copy(Path.Combine(ProductLayout.Bin, "ValneRa", "Addon.Administration.dll"), plugin, true);
+                // Loaded from beside ValneRa.exe first, so the loader's copy resolves to it and finds the native stand-in there.
+                File.Copy(ProductLayout.Plugin.Location, plugin, true);
                 work.Add(() =>
                 {
                     try

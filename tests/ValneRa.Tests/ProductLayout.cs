@@ -20,7 +20,8 @@ namespace ValneRa.Tests
     {
         public static readonly string Bin = FindBin(new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory));
         public static readonly string LogFile = Path.Combine(Path.GetTempPath(), "ValneRa Galbemex Administration.log");
-        public readonly string Root = Path.Combine(Path.GetTempPath(), "valnera-" + Guid.NewGuid().ToString("N").Substring(0, 8)) + "/";
+        // One folder for every layout: a process keeps the product's libraries loaded from where it first found them.
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "valnera-product") + "/";
 
         static ProductLayout()
         {
@@ -33,6 +34,7 @@ namespace ValneRa.Tests
             try
             {
                 Mono(Path.Combine(Bin, "stubs", "ProductInstaller.exe"), Root + " " + options);
+                ForgetRegistryCache();
             }
             catch
             {
@@ -94,6 +96,20 @@ namespace ValneRa.Tests
         {
             Mono(Path.Combine(Bin, "stubs", "ProductInstaller.exe"), Root + " --remove");
             File.Delete(LogFile);
+        }
+
+        /// <summary>
+        /// Mono serves a registry key from memory while any handle to it is open in the process, and the
+        /// tasks leave some open; forgetting those copies lets this process see what the installer wrote.
+        /// </summary>
+        private static void ForgetRegistryCache()
+        {
+            Type keyHandler = typeof(RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler");
+            var cache = (System.Collections.Hashtable)keyHandler.GetField("dir_to_handler", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            lock (keyHandler)
+            {
+                cache.Clear();
+            }
         }
 
         private static string FindBin(DirectoryInfo folder)

@@ -13,6 +13,7 @@ namespace ValneRa.Tests
         {
             GlobalState state = GlobalState.Instance;
             state.ProductTitle = null;
+            state.Results.Issues.Clear();
             state.Results.Issues.Add(new BaseIssue(0, IssueSeverity.Error, "Uncoded", "Left out", "None"));
             state.Results.Issues.Add(new BaseIssue(11, IssueSeverity.Error, "Disk full", "No space", ""));
             state.Results.Issues.Add(new BaseIssue(12, IssueSeverity.InternalQA, "QA check", "Seen", "Look"));
