@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using TeldaLin.Assist.Client.GUI;
 using Xunit;
@@ -9,13 +10,16 @@ namespace ValneRa.Tests
         [Fact]
         public void ChosenTaskShowsSummaryDetailsAndBackThenFinishCloses()
         {
-            string title = null, counts = null, finish = null, details = null, back = null;
+            string title = null, counts = null, finish = null, details = null, back = null, rows = null;
             GuiFlow.Run(
                 GuiFlow.On<TaskChooser>(page => GuiFlow.Find<Button>(page, "RepairDatabase").PerformClick()),
                 GuiFlow.On<ConfigurationSummary>(page =>
                 {
                     title = GuiFlow.Find<Label>(page, "titleLabel").Text;
                     counts = GuiFlow.Find<Label>(page, "countsLabel").Text;
+                    var progress = page.Parent.Controls.OfType<ConfigurationProgress>().Single();
+                    rows = string.Join("; ", GuiFlow.Find<ListView>(progress, "stepsListView").Items.Cast<ListViewItem>()
+                        .Select(item => item.Text + ": " + item.SubItems[1].Text));
                     GuiFlow.ClickLink(page, "detailsLinkLabel");
                 }),
                 GuiFlow.On<ConfigurationResults>(page =>
@@ -33,6 +37,7 @@ namespace ValneRa.Tests
 
             Assert.Equal("Repair completed", title);
             Assert.StartsWith("0 errors", counts);
+            Assert.Equal("Reparerar databaser: Completed", rows);
             Assert.Contains("Starting task RepairDatabase.", details);
             Assert.Contains("ConnectRepairAllDB returned True", details);
             Assert.Equal(title, back);
