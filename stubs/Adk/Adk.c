@@ -1,6 +1,7 @@
 /* Stand-in for the ADK native library (Adk.dll) of Galbemex Administration: only the functions
    AdkNet4Wrapper.Api declares. A company opens when its common-files folder and its company
-   folder both exist. Built as libAdk.so, which Mono loads for "Adk.dll". */
+   folder both exist; user name and password are not checked. Built as libAdk.so, which Mono
+   loads for "Adk.dll". */
 #include <stdio.h>
 #include <string.h>
 #include <sys/stat.h>
@@ -8,8 +9,6 @@
 typedef struct { int lRc; } ADKERROR;
 
 enum { ADK_OK = 0, ADK_NO_COMMON_FILES = 1, ADK_NO_COMPANY = 2 };
-
-static int is_open;
 
 static int is_folder(const char *path)
 {
@@ -30,13 +29,11 @@ ADKERROR AdkOpen2(const char *common, const char *company, const char *user, con
         e.lRc = ADK_NO_COMMON_FILES;
     else if (!is_folder(company))
         e.lRc = ADK_NO_COMPANY;
-    is_open = e.lRc == ADK_OK;
     return e;
 }
 
 void AdkClose(void)
 {
-    is_open = 0;
 }
 
 void AdkGetErrorText(ADKERROR error, int type, char *text, int size)

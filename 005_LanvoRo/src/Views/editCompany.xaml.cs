@@ -175,8 +175,9 @@ namespace LanvoRo.Views
         }
 
         /// <summary>
-        /// Copies the form into the stored company found by ActiveCompany and writes the whole
-        /// list. The company name is not among the required fields, so it can be saved empty.
+        /// Copies the form into the stored company found by ActiveCompany, or into a new company
+        /// when none matches, and writes the whole list. The company name is not among the
+        /// required fields, so it can be saved empty.
         /// </summary>
         private bool WriteConfiguration ()
         {
@@ -189,7 +190,12 @@ namespace LanvoRo.Views
             }
             // Look the company up before CompanyName is overwritten below, because the match uses
             // the old name held in ActiveCompany.
-            var currComp = App.ConfigRepository.Companies.First(x => x.CompanyName == this.ActiveCompany);
+            var currComp = App.ConfigRepository.Companies.FirstOrDefault(x => x.CompanyName == this.ActiveCompany);
+            var isNewCompany = currComp == null;
+            if (isNewCompany)
+            {
+                currComp = new Company();
+            }
 
             currComp.ApiToken = this.ApiKeyTextBox.Text;
             currComp.ApiUrl = this.ApiUrlTextBox.Text;
@@ -205,7 +211,14 @@ namespace LanvoRo.Views
 
             try
             {
-                App.ConfigRepository.UpdateCompanies();
+                if (isNewCompany)
+                {
+                    App.ConfigRepository.AddCompany(currComp);
+                }
+                else
+                {
+                    App.ConfigRepository.UpdateCompanies();
+                }
                 // Reloading the list clears the selection, which sets ActiveCompany to null
                 // through SelectionChanged.
                 this.CheckCompanies();
