@@ -44,6 +44,22 @@ namespace Addon.Administration
 
         public AdmVariant Variant { get; private set; }
 
+        /// <summary>
+        /// The version of the installed product program, from the App Paths Path folder as
+        /// CommonTaskFunctions.IsInstallationBackupNeeded reads it; empty when it is not installed.
+        /// </summary>
+        public override string ProductVersion
+        {
+            get
+            {
+                using (RegistryKey key = SystemUtility.GetLocalMachineSoftwareKey32().OpenSubKey(AppPaths + GetExeFileName()))
+                {
+                    string program = key == null ? null : Path.Combine(key.GetValue("Path", string.Empty).ToString(), GetExeFileName());
+                    return program != null && File.Exists(program) ? FileVersionInfo.GetVersionInfo(program).ProductVersion : string.Empty;
+                }
+            }
+        }
+
         public bool StandAlone
         {
             get

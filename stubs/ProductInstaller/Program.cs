@@ -1,6 +1,7 @@
 // Stand-in for the accounting product's installer: lays out an installed product in a folder
 // (the App Paths values ValneRa's plug-in reads, the folders they name, and the product's
-// programs and libraries, which are the stand-ins beside this program), on request a GALBEMEX
+// programs and libraries, which are the stand-ins beside this program, and the product's copy of
+// ValneRa, which is the build beside this program's folder), on request a GALBEMEX
 // SQL Server instance with a demo company backup, and removes all of it again.
 //
 //   ProductInstaller.exe <folder> [--product "Galbemex Administration"|"Galbemex Förening"|"Galbemex Fakturering"]
@@ -75,6 +76,12 @@ internal static class Program
         get { return Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Galbemex Smi\"; }
     }
 
+    private static string ValneRaFolder
+    {
+        // The folder PreUninstallTask copies ValneRa from; ProgramFiles is empty on Mono, as CommonProgramFiles is.
+        get { return (Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\SPCS\Galbemex Administration\Tools\Configuration\").Replace('\\', Path.DirectorySeparatorChar); }
+    }
+
     private static void Install(string root, string product, string type, bool sql)
     {
         string exe = Products[product][0];
@@ -118,6 +125,14 @@ internal static class Program
                 File.Copy(Path.Combine(stubs, "smi32.exe"), smiFolder + smi, true);
                 key.SetValue(SmiFolder + smi, 1, RegistryValueKind.DWord);
             }
+        }
+
+        string valneRa = Path.Combine(Path.GetDirectoryName(stubs.TrimEnd(Path.DirectorySeparatorChar)), "ValneRa");
+        foreach (string file in Directory.GetFiles(valneRa, "*", SearchOption.AllDirectories))
+        {
+            string copy = ValneRaFolder + file.Substring(valneRa.Length + 1);
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy, true);
         }
 
         Console.WriteLine("Installed {0} ({1}) in {2}", product, type, root);
@@ -197,6 +212,12 @@ internal static class Program
 
             DeleteIfEmpty(Software32(), SharedDlls);
             DeleteFolder(SmiFolder.Replace('\\', Path.DirectorySeparatorChar));
+            DeleteFolder(ValneRaFolder);
+            // The folders above it too, as far as they are left empty.
+            for (DirectoryInfo parent = Directory.GetParent(ValneRaFolder.TrimEnd(Path.DirectorySeparatorChar)); parent.Exists && !parent.EnumerateFileSystemInfos().Any(); parent = parent.Parent)
+            {
+                parent.Delete();
+            }
 
             // The product's user group, which SafWinHelper sets up during the configuration.
             if (File.ReadAllLines("/etc/group").Any(line => line.Split(':')[0] == UserGroup))

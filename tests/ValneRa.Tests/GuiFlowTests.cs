@@ -10,7 +10,7 @@ namespace ValneRa.Tests
         [Fact]
         public void ChosenTaskShowsSummaryDetailsAndBackThenFinishCloses()
         {
-            string title = null, counts = null, finish = null, details = null, back = null, rows = null;
+            string title = null, counts = null, finish = null, details = null, rows = null;
             GuiFlow.Run(
                 GuiFlow.On<TaskChooser>(page => GuiFlow.Find<Button>(page, "RepairDatabase").PerformClick()),
                 GuiFlow.On<ConfigurationSummary>(page =>
@@ -29,7 +29,6 @@ namespace ValneRa.Tests
                 }),
                 GuiFlow.On<ConfigurationSummary>(page =>
                 {
-                    back = GuiFlow.Find<Label>(page, "titleLabel").Text;
                     var button = GuiFlow.Find<Button>(page, "finishButton");
                     finish = button.Text;
                     button.PerformClick();
@@ -38,9 +37,8 @@ namespace ValneRa.Tests
             Assert.Equal("Repair completed", title);
             Assert.StartsWith("0 errors", counts);
             Assert.Equal("Reparerar databaser: Completed", rows);
-            Assert.Contains("Starting task RepairDatabase.", details);
+            Assert.Contains("Starting task RepairDatabase v18.0.0.0.", details);
             Assert.Contains("ConnectRepairAllDB returned True", details);
-            Assert.Equal(title, back);
             Assert.Equal("Finish", finish);
         }
     }

@@ -40,6 +40,7 @@ namespace ValneRa.Tests
                 Assert.Contains("WMax=Y", File.ReadAllText(product.Root + "Ini/spcsadm.ini"));
                 Assert.Contains("'/regserver'", File.ReadAllText(SmiLog));
                 Assert.Contains("Title: Inloggningsläget för SQL Server har ändrats (Code 1000)", log);
+                Assert.Contains("Starting task Install v18.0.0.0.", log);
             }
         }
 
@@ -90,16 +91,29 @@ namespace ValneRa.Tests
         }
 
         [Fact]
-        public void PreUninstallUnregistersSmiAndDropsTheInstalledType()
+        public void PreUninstallUnregistersSmiDropsTheInstalledTypeAndCopiesValneRa()
         {
+            string copy = Path.Combine(Path.GetTempPath(), "AdminValneRa");
             using (var product = new ProductLayout("--sql"))
             {
-                ProductLayout.Run("/install /qn");
-                string log = ProductLayout.Run("/preuninstall /qn");
+                try
+                {
+                    ProductLayout.Run("/install /qn");
+                    string log = ProductLayout.Run("/preuninstall /qn");
 
-                Assert.Null(ProductLayout.AppPathsValue("InstalledTypeForSql"));
-                Assert.Contains("'/unregserver'", File.ReadAllText(SmiLog));
-                Assert.Contains("UnRegisterComServer: Started smi32.exe /unregserver.", log);
+                    Assert.Null(ProductLayout.AppPathsValue("InstalledTypeForSql"));
+                    Assert.Contains("'/unregserver'", File.ReadAllText(SmiLog));
+                    Assert.Contains("UnRegisterComServer: Started smi32.exe /unregserver.", log);
+                    Assert.True(File.Exists(Path.Combine(copy, "ValneRa.exe")));
+                    Assert.True(File.Exists(Path.Combine(copy, "Addon.Administration.dll")));
+                }
+                finally
+                {
+                    if (Directory.Exists(copy))
+                    {
+                        Directory.Delete(copy, true);
+                    }
+                }
             }
         }
 
@@ -125,7 +139,7 @@ namespace ValneRa.Tests
             {
                 string log = ProductLayout.Run("/repair /qn");
 
-                Assert.Contains("Starting task Repair.", log);
+                Assert.Contains("Starting task Repair v18.0.0.0.", log);
                 Assert.True(File.Exists(product.SqlData + "BRANELIA_Adm_Ovnbol.mdf"));
                 Assert.Contains("ConnectRepairDB server '(local)\\GALBEMEX', database 'BRANELIA_Adm_Ovnbol'", File.ReadAllText(product.Root + "Program/SafSQLProcedures.log"));
             }

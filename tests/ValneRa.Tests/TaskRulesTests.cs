@@ -1,18 +1,22 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using Addon.Administration;
+using Microsoft.Win32;
 using TeldaLin.Assist.Client;
 using TeldaLin.Assist.Client.Utilities;
 using TeldaLin.Assist.Client.Utilities.Misc;
+using TeldaLin.Assist.Core.SupportFile;
 using Xunit;
 
 namespace ValneRa.Tests
 {
     /// <summary>
     /// The rules the tasks rest on: the installed type, the loader's choice of tasks, ini files,
-    /// Modify's path handling, and the database backup and restore.
+    /// Modify's path handling, the database backup and restore, and the support file's .reg form.
     /// </summary>
     public class TaskRulesTests
     {
@@ -143,6 +147,43 @@ namespace ValneRa.Tests
                 File.WriteAllText(product.SqlData + "Firma.mdf", "changed");
                 Assert.True(SqlServerUtility.RestoreDatabase(MiscUtilities.GetSQLServer(), backups + "/Firma.bak"));
                 Assert.Equal("firma", File.ReadAllText(product.SqlData + "Firma.mdf"));
+            }
+        }
+
+        [Fact]
+        public void SupportFileWritesRegistryValuesInTheRegFileForm()
+        {
+            string desktop = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+            bool hadDesktop = Directory.Exists(desktop);
+            var collector = new SupportFileCollector();
+            collector.Initialize();
+            try
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\ValneRaTests"))
+                {
+                    key.SetValue("Path", @"C:\Program\");
+                    key.SetValue("Say \"hi\"", 1, RegistryValueKind.DWord);
+                    key.SetValue("Lines", new[] { "a", "b" });
+                    collector.AddKey(key);
+                }
+
+                using (ZipArchive archive = ZipFile.OpenRead(collector.FileName))
+                using (var reader = new StreamReader(archive.Entries.Single().Open(), Encoding.Unicode))
+                {
+                    string text = reader.ReadToEnd();
+                    Assert.Contains("\"Path\"=\"C:\\\\Program\\\\\"\r\n", text);
+                    Assert.Contains("\"Say \\\"hi\\\"\"=dword:00000001\r\n", text);
+                    Assert.Contains("\"Lines\"=hex(7):61,00,00,00,62,00,00,00,00,00\r\n", text);
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\ValneRaTests", false);
+                File.Delete(collector.FileName);
+                if (!hadDesktop)
+                {
+                    Directory.Delete(desktop);
+                }
             }
         }
     }

@@ -145,7 +145,14 @@ namespace TeldaLin.Assist.Client.Utilities.Misc
             using (Process process = Process.Start(startInfo))
             {
                 process.WaitForExit();
-                Logger.LogInfo("ConfigureFirewall: netsh {0} exited with {1}.", arguments, process.ExitCode);
+                if (process.ExitCode != 0)
+                {
+                    Logger.LogError("ConfigureFirewall: netsh {0} exited with {1}.", arguments, process.ExitCode);
+                }
+                else
+                {
+                    Logger.LogInfo("ConfigureFirewall: netsh {0} exited with {1}.", arguments, process.ExitCode);
+                }
             }
         }
 

@@ -53,10 +53,35 @@ namespace TeldaLin.Assist.Core.SupportFile
             foreach (string name in key.GetValueNames())
             {
                 object value = key.GetValue(name);
-                string shown = value is int ? string.Format("dword:{0:x8}", value) : value is string[] ? "\"" + string.Join("\\0", (string[])value) + "\"" : value is byte[] ? "hex:" + BitConverter.ToString((byte[])value).Replace('-', ',') : "\"" + value + "\"";
-                text.AppendFormat("{0}={1}\r\n", name == string.Empty ? "@" : "\"" + name + "\"", shown);
+                string shown;
+                if (value is int)
+                {
+                    shown = string.Format("dword:{0:x8}", value);
+                }
+                else if (value is string[])
+                {
+                    // A multi-string is written as its UTF-16 bytes: each string ends with a null, the list with one more.
+                    shown = "hex(7):" + BitConverter.ToString(Encoding.Unicode.GetBytes(string.Join("\0", (string[])value) + "\0\0")).Replace('-', ',');
+                }
+                else if (value is byte[])
+                {
+                    shown = "hex:" + BitConverter.ToString((byte[])value).Replace('-', ',');
+                }
+                else
+                {
+                    shown = RegString(value.ToString());
+                }
+                text.AppendFormat("{0}={1}\r\n", name == string.Empty ? "@" : RegString(name), shown);
             }
             WriteEntry("Registry/" + EntryName(key.Name) + ".reg", Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes(text.ToString())).ToArray());
+        }
+
+        /// <summary>
+        /// A quoted .reg string, in which \ and " are escaped with a backslash.
+        /// </summary>
+        private static string RegString(string text)
+        {
+            return "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
         /// <summary>
