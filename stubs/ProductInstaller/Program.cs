@@ -78,7 +78,8 @@ internal static class Program
 
     private static string ValneRaFolder
     {
-        // The folder PreUninstallTask copies ValneRa from; ProgramFiles is empty on Mono, as CommonProgramFiles is.
+        // The folder PreUninstallTask copies ValneRa from; ProgramFiles is empty on Mono, as
+        // CommonProgramFiles is.
         get { return (Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\SPCS\Galbemex Administration\Tools\Configuration\").Replace('\\', Path.DirectorySeparatorChar); }
     }
 

@@ -60,7 +60,8 @@ namespace TeldaLin.Assist.Core.SupportFile
                 }
                 else if (value is string[])
                 {
-                    // A multi-string is written as its UTF-16 bytes: each string ends with a null, the list with one more.
+                    // A multi-string is written as its UTF-16 bytes: each string ends with a null,
+                    // the list with one more.
                     shown = "hex(7):" + BitConverter.ToString(Encoding.Unicode.GetBytes(string.Join("\0", (string[])value) + "\0\0")).Replace('-', ',');
                 }
                 else if (value is byte[])
