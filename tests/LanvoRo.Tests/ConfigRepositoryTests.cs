@@ -98,14 +98,13 @@ namespace LanvoRo.Tests
         }
 
         [Fact]
-        public void ReadConfig_BrokenFile_GivesDefaults()
+        public void ReadConfig_BrokenFile_ThrowsAndKeepsFile()
         {
-            File.WriteAllText(ConfigFile, "<ObveBex><Settings><SyncTime>abc</Sync");
+            const string broken = "<ObveBex><Settings><SyncTime>abc</Sync";
+            File.WriteAllText(ConfigFile, broken);
 
-            var repo = new ConfigRepository();
-
-            Assert.Empty(repo.Companies);
-            Assert.Equal(900, repo.AppConfig.SyncWaitSeconds);
+            Assert.Throws<InvalidOperationException>(() => new ConfigRepository());
+            Assert.Equal(broken, File.ReadAllText(ConfigFile));
         }
     }
 }

@@ -61,18 +61,21 @@ namespace LanvoRo.Utils
 
         private void ReadConfig()
         {
+            var path = GetConfigurationFilePath();
             try
             {
                 var xmlSerializer = new XmlSerializer(typeof(ConnectorConfiguration));
                 // OpenOrCreate makes sure the file exists, which the Truncate mode in WriteConfig
                 // needs, because Truncate throws on a missing file.
-                using (var stream = File.Open(GetConfigurationFilePath(), FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read))
+                using (var stream = File.Open(path, FileMode.OpenOrCreate, FileAccess.Read, FileShare.Read))
                 using (var streamReader = new StreamReader(stream))
                 {
                     _connectorConfiguration = (ConnectorConfiguration)xmlSerializer.Deserialize(streamReader);
                 }
             }
-            catch
+            // Only a missing or empty file gets the defaults. A file that holds data but cannot be
+            // read or parsed throws, so that no later write overwrites its companies and settings.
+            catch when (!File.Exists(path) || new FileInfo(path).Length == 0)
             {
                 _connectorConfiguration = new ConnectorConfiguration();
             }

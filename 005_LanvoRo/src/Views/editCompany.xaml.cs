@@ -92,6 +92,20 @@ namespace LanvoRo.Views
                 this.ActiveCompany = this.CompanyComboBox.SelectedValue?.ToString();
                 this.PrintSelectedCompany();
 
+                // The checks made for the company shown before do not hold for this one.
+                this.LoginImage.Visibility = Visibility.Hidden;
+                this.LoggedInOK = false;
+                this.AuthImage.Visibility = Visibility.Hidden;
+                this.ApiOk = false;
+                this.ApiUrlTextBox.IsEnabled = true;
+                this.ApiKeyTextBox.IsEnabled = true;
+                this.GalbemexUserNameTextBox.IsEnabled = true;
+                this.GalbemexPasswordTextBox.IsEnabled = true;
+                this.Editsbutton.IsEnabled = true;
+                this.Editsbutton.Visibility = Visibility.Visible;
+                this.AuthoriseButton.IsEnabled = true;
+                this.AuthoriseButton.Visibility = Visibility.Visible;
+
             }
             catch
             {
@@ -125,6 +139,7 @@ namespace LanvoRo.Views
 
                 this.CommonFilePathTextBox.Text = "";
                 this.CompanyFilePathTextBox.Text = "";
+                this.DocumentFilePathTextBox.Text = "";
 
                 this.GalbemexUserNameTextBox.Text = "";
                 this.GalbemexPasswordTextBox.Password = "";
@@ -262,6 +277,7 @@ namespace LanvoRo.Views
 
                 this.CommonFilePathTextBox.Text = "";
                 this.CompanyFilePathTextBox.Text = "";
+                this.DocumentFilePathTextBox.Text = "";
 
                 this.GalbemexUserNameTextBox.Text = "";
                 this.GalbemexPasswordTextBox.Password = "";

@@ -94,13 +94,13 @@ namespace LanvoRo.Views
             this.CheckIfXMLdataExists();
         }
 
-        private void WriteConfiguration()
+        private bool WriteConfiguration()
     {
         if (string.IsNullOrEmpty(this.UppdateringsIntervallTextBox.Text) || string.IsNullOrEmpty(this.WindowsUsernameTextBox.Text)
         || string.IsNullOrEmpty(this.WindowsPasswordTextBox.Password))
         {
             System.Windows.MessageBox.Show("Vänligen fyll i samtliga fält för att slutföra konfigurationen");
-            return;
+            return false;
         }
 
         int syncWaitSeconds;
@@ -108,7 +108,7 @@ namespace LanvoRo.Views
         if (!int.TryParse(this.UppdateringsIntervallTextBox.Text, out syncWaitSeconds))
         {
             System.Windows.MessageBox.Show("Vänligen ange uppdateringsintervall för att spara!");
-            return;
+            return false;
         }
 
         this.ServiceConfig.SyncWaitSeconds = syncWaitSeconds;
@@ -128,8 +128,10 @@ namespace LanvoRo.Views
         {
             System.Diagnostics.Trace.WriteLine("Error:" + e);
             MessageBox.Show(e.ToString());
+            return false;
         }
         ConfigurationManager.RefreshSection("appSettings");
+        return true;
     }
 
         /// <summary>
@@ -194,6 +196,8 @@ namespace LanvoRo.Views
 
         private void Show_buttons_and_enable_typing()
         {
+            // Editing the account makes the earlier verification void.
+            this.WindowsCredentialsOK = false;
             this.LoginImage.IsEnabled = true;
             this.LoginImage.Visibility = Visibility.Hidden;
             this.Editsbutton.IsEnabled = true;
@@ -213,11 +217,13 @@ namespace LanvoRo.Views
         private void SaveButtonFunction(object sender, RoutedEventArgs e)
         {
             // WindowsCredentialsOK is set only by VerifyWindowsCreds, so the user must verify the
-            // account before saving. The view is locked even when WriteConfiguration returns
-            // early.
+            // account before saving. The view is locked only when the settings were saved.
             if (this.WindowsCredentialsOK)
             {
-                this.WriteConfiguration();
+                if (!this.WriteConfiguration())
+                {
+                    return;
+                }
                 this.Hide_buttons_and_disable_typing();
                 this.Editsbutton.Content = "Redigera";
             }
@@ -262,10 +268,13 @@ namespace LanvoRo.Views
             if (pc.ValidateCredentials(this.WindowsUsernameTextBox.Text, this.WindowsPasswordTextBox.Password))
             {
                 System.Diagnostics.Trace.WriteLine("Windows användarnamn o lösenord är ok");
-                // The service needs a local account name in the form .\NAME. The result of
-                // ChangeServiceAccountInfo is ignored, so the view shows verified even when the
-                // service change failed.
-                ChangeServiceAccountInfo("ObveBex", @".\" + this.WindowsUsernameTextBox.Text.ToUpper(), this.WindowsPasswordTextBox.Password);
+                // The service needs a local account name in the form .\NAME. The view shows
+                // verified only when the service now runs under that account.
+                if (!ChangeServiceAccountInfo("ObveBex", @".\" + this.WindowsUsernameTextBox.Text.ToUpper(), this.WindowsPasswordTextBox.Password))
+                {
+                    MessageBox.Show("Kunde inte byta konto för tjänsten ObveBex");
+                    return;
+                }
                 this.WindowsVerifyButton.Visibility = Visibility.Hidden;
                 this.WindowsVerifyButton.IsEnabled = false;
                 this.WindowsVerifyImage.Source = (ImageSource)(this.TryFindResource("Authorize"));
