@@ -301,7 +301,7 @@ namespace TeldaLin.Assist.Client
             {
                 // Must remove loading screen
                 ctrlLoadingScreen.Visible = false;
-                Controls.Remove(ctrlContainer);
+                Controls.Remove(ctrlLoadingScreen);
                 ctrlLoadingScreen = null;
             }
 

@@ -27,6 +27,7 @@ namespace TeldaLin.Assist.Client
         {
             try
             {
+                listOfLines.Clear();
                 listOfLines.Add(string.Format("{0}: {1}", "SUMMARY REPORT", GlobalState.Instance.ProductTitle));
                 listOfLines.Add("*********************");
 

@@ -145,7 +145,7 @@ namespace TeldaLin.Assist.Client
                 // The exception is logged and then rethrown, so the process still fails. The
                 // finally block still writes the log.
                 Logger.LogError("Unhandled exception caught!\n{0}", x.ToString());
-                throw x; 
+                throw;
             }
             finally
             {
@@ -209,8 +209,8 @@ namespace TeldaLin.Assist.Client
             // Time 
             Logger.LogDebug("Local time is {0}.", DateTime.Now.ToString());
             // Example: 5,400,000 ms is 1 hour 30 minutes, so the second branch logs "1 hours and
-            // 30 minutes".
-            TimeSpan uptime = TimeSpan.FromMilliseconds(Environment.TickCount);
+            // 30 minutes". Read unsigned, the tick count stays right past 24.9 days of uptime.
+            TimeSpan uptime = TimeSpan.FromMilliseconds((uint)Environment.TickCount);
             if (uptime.TotalHours < 1)
             {
                 Logger.LogDebug("Computer was last rebooted {0} minutes and {1} seconds ago.",
