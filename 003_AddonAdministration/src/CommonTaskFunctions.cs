@@ -28,8 +28,7 @@ namespace Addon.Administration
     {
         /// <summary>
         /// These keys must match InstBackupFileOrgPathList, since restore and backup look up each
-        /// file name in both lists. InstallInfo.ini appears only here, so restore indexes the
-        /// origin list with a key it lacks, and that file's copy throws into the catch.
+        /// file name in both lists.
         /// </summary>
         public static NameValueCollection InstBackupFileBackupPathList
         {
@@ -80,6 +79,7 @@ namespace Addon.Administration
                         { "LAND.DBF", orgFolderPath },
                         { "SPRAK.DBF", orgFolderPath },
                         { "VALUTA.DBF", orgFolderPath },
+                        { "InstallInfo.ini", orgFolderPath }
                     };
                 return orgFilesFoldersList;
             }
@@ -491,6 +491,7 @@ namespace Addon.Administration
             catch (Exception e)
             {
                 Logger.LogError(string.Format("ConfigureAppDataShare: {0}", e.ToString()));
+                GlobalState.Instance.Results.Issues.Add(AdminIssueFactory.CreateIssue(AdminIssueFactory.AdminIssueType.FailedShareError));
             }
         }
 

@@ -107,6 +107,7 @@ namespace Addon.Administration
 									catch (Exception exc)
 									{
 										Logger.LogInfo("Error writing to registry (App Paths).\n{0}", exc.ToString());
+										BRANELIAKey.Close();
 										GlobalState.Instance.Results.Issues.Add(AdminIssueFactory.CreateIssue(AdminIssueFactory.AdminIssueType.ModifyWriteRegistryError, 0));
 										SetStatus("Ändrar installationen", StatusTypes.Failed);
 										return;

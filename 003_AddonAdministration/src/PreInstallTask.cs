@@ -88,10 +88,12 @@ namespace Addon.Administration
 							catch (Exception exc)
 							{
 								Logger.LogError(string.Format("Exception while copying database files: {0}", exc.ToString()));
+								filesMoved = 0;
 							}
 
-							// The source folder is renamed only when at least one file was copied,
-							// and the target path is recorded for InstallTask to report.
+							// The source folder is renamed only when at least one file was copied
+							// and none failed, and the target path is recorded for InstallTask to
+							// report.
 							if (filesMoved > 0)
 							{
 								Logger.LogInfo(string.Format("Successfully copied {0} database files.", filesMoved));

@@ -28,6 +28,7 @@ namespace Addon.Administration
 
                     string unusedStr = "";
                     string dataPath = "";
+                    StatusTypes sectionStatus = StatusTypes.ok;
 
                     // The same local receives the first three paths, so only dataPath is
                     // meaningful after the call.
@@ -45,7 +46,7 @@ namespace Addon.Administration
                         DirectorySecurity ds = Directory.GetAccessControl(dataPath);
 
                         // Inherited and explicit rules are both enumerated; any rule whose rights
-                        // do not include FullControl is dropped from this in-memory copy.
+                        // do not include FullControl is dropped, and the result is written back.
                         foreach (FileSystemAccessRule fsar in ds.GetAccessRules(true, true, typeof(NTAccount)))
                         {
                             FileSystemRights rights = fsar.FileSystemRights;
@@ -55,6 +56,7 @@ namespace Addon.Administration
                             if (rights.ToString().Contains("FullControl") == false)
                                 ds.RemoveAccessRule(fsar);
                         }
+                        Directory.SetAccessControl(dataPath, ds);
 
                         //Reset the permissions for BraneliaUsers
                         if (CommonTaskFunctions.SetPermissonsForBraneliaUsers(dataPath, "BraneliaUsers") == false)
@@ -70,6 +72,7 @@ namespace Addon.Administration
                     {
                         GlobalState.Instance.Results.Issues.Add(AdminIssueFactory.CreateIssue(AdminIssueFactory.AdminIssueType.RestoreFailedDirNotExistError));
                         SetStatus(AdminGuiFactory.SectionSettings, StatusTypes.error);
+                        sectionStatus = StatusTypes.error;
                         Logger.LogInfo("RestoreFaliledDirNotExistError path: {0}", dataPath);
                     }
 
@@ -102,13 +105,13 @@ namespace Addon.Administration
                             {
                                 GlobalState.Instance.Results.Issues.Add(AdminIssueFactory.CreateIssue(AdminIssueFactory.AdminIssueType.RestoreFailedShareError));
                                 SetStatus(AdminGuiFactory.SectionSettings, StatusTypes.error);
+                                sectionStatus = StatusTypes.error;
                             }
                         }
                     }
 
-                    // Reached after a share error as well, so the section ends as ok even when an
-                    // issue was recorded.
-                    SetStatus(AdminGuiFactory.SectionSettings, StatusTypes.ok);
+                    // A missing data folder or a failed share leaves the section in error.
+                    SetStatus(AdminGuiFactory.SectionSettings, sectionStatus);
                 }
             }
             catch (Exception e)

@@ -256,6 +256,7 @@ namespace Addon.Administration
                 // missing subkey yields null and the failure is logged here.
                 RegistryKey keyToAdd = Registry.CurrentUser.OpenSubKey(subKeyName);
                 AddKeyRecursive(keyToAdd);
+                keyToAdd.Close();
             }
             catch (Exception exc)
             {
@@ -277,6 +278,7 @@ namespace Addon.Administration
                 {
                     RegistryKey subKey = key.OpenSubKey(name);
                     AddKeyRecursive(subKey);
+                    subKey.Close();
                 }
                 catch (Exception exc)
                 {

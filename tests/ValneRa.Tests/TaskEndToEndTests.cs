@@ -262,6 +262,25 @@ namespace ValneRa.Tests
                 Assert.True(ProductLayout.HasIssue(AdminIssueFactory.AdminIssueType.UnexplainedError, 106));
                 Assert.Contains("Exception in SetFactoryDefault: System.PlatformNotSupportedException", Logger.Instance.ToString());
             }
+
+            // The invoicing product has no share to recreate, so a missing data folder is its only fault.
+            var settings = (System.Configuration.SettingsBase)ProductLayout.Plugin.GetType("Addon.Administration.AdmSettings").GetProperty("Default").GetValue(null);
+            using (var product = new ProductLayout("--product \"Galbemex Fakturering\""))
+            {
+                try
+                {
+                    settings["ProductName"] = "Galbemex Fakturering";
+                    Directory.Delete(product.Root + "Data", true);
+                    var steps = ProductLayout.Perform(TaskType.SetFactoryDefault);
+
+                    Assert.Equal(new KeyValuePair<string, StatusTypes>(AdminGuiFactory.SectionSettings, StatusTypes.Failed), steps.Last());
+                    Assert.True(ProductLayout.HasIssue(AdminIssueFactory.AdminIssueType.RestoreFailedDirNotExistError));
+                }
+                finally
+                {
+                    settings["ProductName"] = "Galbemex Administration";
+                }
+            }
         }
 
         private static void ClickOk()
