@@ -141,7 +141,9 @@ namespace Addon.Administration
                         {
                             GemensammaPath = GemensammaPathString.ToString();
                         }
+                        machineKey.Close();
                     }
+                    machineKeyRoot.Close();
 
                     if (String.IsNullOrEmpty(GemensammaPath))
                     {
@@ -189,7 +191,9 @@ namespace Addon.Administration
                         {
                             AdmIniPath = AdmIniPathString.ToString();
                         }
+                        machineKey.Close();
                     }
+                    machineKeyRoot.Close();
                 }
                 catch (Exception e)
                 {
@@ -219,7 +223,9 @@ namespace Addon.Administration
                         {
                             CommonAppPath = CommonAppPathString.ToString();
                         }
+                        machineKey.Close();
                     }
+                    machineKeyRoot.Close();
                 }
                 catch (Exception e)
                 {
@@ -307,11 +313,13 @@ namespace Addon.Administration
                             Logger.LogInfo("GetXSqlFromReg: This is an XSQL installation.");
                             isXSql = true;
                         }
+                        machineKey.Close();
                     }
                     else
                     {
                         Logger.LogWarning("GetXSqlFromReg: Unable to retrieve regsitry value XSQL. Treating this as a standard installation.");
                     }
+                    machineKeyRoot.Close();
                 }
                 catch (Exception e)
                 {
@@ -345,7 +353,9 @@ namespace Addon.Administration
                         {
                             clientSetupDir = tmpValue.ToString();
                         }
+                        machineKey.Close();
                     }
+                    machineKeyRoot.Close();
                 }
                 catch (Exception e)
                 {

@@ -41,12 +41,14 @@ namespace Addon.Administration
                 var localMachineSoftware = SystemUtility.GetLocalMachineSoftwareKey32();
                 var productKey = @"Microsoft\Windows\CurrentVersion\App Paths\" + productExecutable;
                 var details = localMachineSoftware.OpenSubKey(productKey);
+                localMachineSoftware.Close();
 
                 // If the App Paths key is missing, ovnbolPath stays empty and
                 // Directory.EnumerateFiles throws, so the catch below returns false.
                 if (details != null)
                 {
                     var defaultCompanyFolder = details.GetValue("DefaultCompanyPath");
+                    details.Close();
                     if (defaultCompanyFolder == null)
                     {
                         Logger.LogError("RestoreOvnBolDatabases: Failed to retrieve path to ovnbol backups from registry.");

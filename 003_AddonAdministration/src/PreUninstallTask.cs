@@ -81,6 +81,7 @@ namespace Addon.Administration
 								Logger.LogError("Exception getting reference counter for smi64.exe from registry.\n{0}", exc.ToString());
 							}
 						}
+						BRANELIAKey.Close();
 					}
 					catch (Exception exc)
 					{
@@ -96,6 +97,7 @@ namespace Addon.Administration
 					{
 						Logger.LogError(string.Format("Unable to remove share {0}", AdminGuiFactory.AppDataShareName));
 					}
+					localMachine.Close();
 				}
 				catch (Exception exc)
 				{

@@ -33,7 +33,12 @@ namespace Addon.Administration
                 string msg = AdminGuiFactory.DataCollectionApprovalMessage.Replace("\\n", "\n");
                 // A throwaway topmost form is the owner so the consent dialog appears above other
                 // windows; Cancel aborts before anything is collected.
-                if (MessageBox.Show(new Form() { TopMost = true }, msg, GlobalState.Instance.ProductTitle, btns, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x40000) == DialogResult.Cancel)
+                DialogResult approval;
+                using (Form owner = new Form() { TopMost = true })
+                {
+                    approval = MessageBox.Show(owner, msg, GlobalState.Instance.ProductTitle, btns, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x40000);
+                }
+                if (approval == DialogResult.Cancel)
                 {
                     Logger.LogInfo("Data collection not approved by user. Support file creation aborted.");
                     SetStatus(AdminGuiFactory.SectionSupportBaseData, StatusTypes.error);

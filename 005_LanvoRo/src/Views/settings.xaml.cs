@@ -82,6 +82,9 @@ namespace LanvoRo.Views
 
         UInt32 dwAccess);
 
+        [DllImport("advapi32.dll", SetLastError = true)]
+        private static extern bool CloseServiceHandle(IntPtr hSCObject);
+
         /// <summary>
         /// This reads through to the shared App.ConfigRepository.AppConfig, so any change here is
         /// made to the same object that WriteAppConfig saves.
@@ -136,21 +139,22 @@ namespace LanvoRo.Views
 
         /// <summary>
         /// Sets the account and password of an installed service. Returns false on any failure and
-        /// writes the error only to the console, so callers get no details. The two handles opened
-        /// here are never closed.
+        /// writes the error only to the console, so callers get no details.
         /// </summary>
         public static bool ChangeServiceAccountInfo(string serviceName, string username, string password)
         {
+            IntPtr scman = IntPtr.Zero;
+            IntPtr hwnd = IntPtr.Zero;
             try
             {
 
-                IntPtr scman = OpenSCManager(null, null, SC_MANAGER_ALL_ACCESS); // REQUIRES Admin!!! Must be run as Administrator 
+                scman = OpenSCManager(null, null, SC_MANAGER_ALL_ACCESS); // REQUIRES Admin!!! Must be run as Administrator 
 
                 if (scman == IntPtr.Zero)
 
                     throw new ExternalException("Open Service Manager Error");
 
-                IntPtr hwnd = OpenService(scman, serviceName, SERVICE_QUERY_CONFIG | SERVICE_CHANGE_CONFIG);
+                hwnd = OpenService(scman, serviceName, SERVICE_QUERY_CONFIG | SERVICE_CHANGE_CONFIG);
 
                 if (hwnd == IntPtr.Zero)
 
@@ -175,6 +179,12 @@ namespace LanvoRo.Views
                 Console.WriteLine(ex.ToString());
 
                 return false;
+            }
+            finally
+            {
+                // Closing a zero handle only fails, so no check is needed.
+                CloseServiceHandle(hwnd);
+                CloseServiceHandle(scman);
             }
         }
 
@@ -265,7 +275,9 @@ namespace LanvoRo.Views
                 new System.DirectoryServices.AccountManagement.PrincipalContext(System.DirectoryServices.AccountManagement.ContextType.Machine);
 
             // The check is made against local machine accounts, not domain accounts.
-            if (pc.ValidateCredentials(this.WindowsUsernameTextBox.Text, this.WindowsPasswordTextBox.Password))
+            bool credentialsValid = pc.ValidateCredentials(this.WindowsUsernameTextBox.Text, this.WindowsPasswordTextBox.Password);
+            pc.Dispose();
+            if (credentialsValid)
             {
                 System.Diagnostics.Trace.WriteLine("Windows användarnamn o lösenord är ok");
                 // The service needs a local account name in the form .\NAME. The view shows
