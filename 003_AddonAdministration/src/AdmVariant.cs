@@ -1,4 +1,3 @@
-#pragma warning disable 169,219,108
 namespace Addon.Administration
 {
     public enum AdmVariant

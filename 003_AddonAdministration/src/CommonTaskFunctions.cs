@@ -89,8 +89,7 @@ namespace Addon.Administration
         {
             get
             {
-                string productName = AdmSettings.Default.ProductName.ToString();
-                return productName;
+                return AdmSettings.Default.ProductName;
             }
         }
 
@@ -139,7 +138,7 @@ namespace Addon.Administration
                         String GemensammaPathString = machineKey.GetValue("CommonFiles", string.Empty).ToString();
                         if (GemensammaPathString != String.Empty)
                         {
-                            GemensammaPath = GemensammaPathString.ToString();
+                            GemensammaPath = GemensammaPathString;
                         }
                         machineKey.Close();
                     }
@@ -189,7 +188,7 @@ namespace Addon.Administration
                         String AdmIniPathString = machineKey.GetValue("AdmIni", string.Empty).ToString();
                         if (AdmIniPathString != String.Empty)
                         {
-                            AdmIniPath = AdmIniPathString.ToString();
+                            AdmIniPath = AdmIniPathString;
                         }
                         machineKey.Close();
                     }
@@ -221,7 +220,7 @@ namespace Addon.Administration
                         String CommonAppPathString = machineKey.GetValue("CommonApp", string.Empty).ToString();
                         if (CommonAppPathString != String.Empty)
                         {
-                            CommonAppPath = CommonAppPathString.ToString();
+                            CommonAppPath = CommonAppPathString;
                         }
                         machineKey.Close();
                     }
@@ -531,10 +530,10 @@ namespace Addon.Administration
                 foreach (String fileName in BackUpFilesFoldersList.AllKeys)
                 {
                     // Path that combines folderPath and fileName.
-                    String destPath = Path.Combine(BackUpFilesFoldersList[fileName].ToString(), fileName);
+                    String destPath = Path.Combine(BackUpFilesFoldersList[fileName], fileName);
                     if (File.Exists(destPath))
                     {
-                        String sourcePath = Path.Combine(OrgFilesFoldersList[fileName].ToString(), fileName);
+                        String sourcePath = Path.Combine(OrgFilesFoldersList[fileName], fileName);
                         // The copy goes from the backup folder back to the origin folder and
                         // overwrites existing files. The variable names are reversed relative to
                         // that direction.
@@ -570,7 +569,7 @@ namespace Addon.Administration
                 foreach (String fileName in OrgFilesFoldersList.AllKeys)
                 {
                     // Path that combines folderPath and fileName.
-                    String sourcePath = String.Format("{0}\\{1}", OrgFilesFoldersList[fileName].ToString(), fileName);                    
+                    String sourcePath = String.Format("{0}\\{1}", OrgFilesFoldersList[fileName], fileName);                    
                     if (File.Exists(sourcePath))
                     {
                         // Target file dir must exist
@@ -581,7 +580,7 @@ namespace Addon.Administration
                         }
 
                         // create instllationBackup path for files to be copied
-                        String destPath = String.Format("{0}\\{1}", BackUpFilesFoldersList[fileName].ToString(), fileName);
+                        String destPath = String.Format("{0}\\{1}", BackUpFilesFoldersList[fileName], fileName);
                         File.Copy(sourcePath, destPath, true);
                         Logger.Log(string.Format("InstallationBackup: File copied successfully: {0}", fileName));
                     }
@@ -609,7 +608,6 @@ namespace Addon.Administration
                 // This gives the same grandparent folder used for the share. The settings folders
                 // for client setups are placed beside it.
                 String sourcePathParent = dirParent.Parent.Parent.FullName;
-                DirectoryInfo commonAppDir = new DirectoryInfo(sourcePathParent);
                 String sourcePathOrg = System.IO.Path.Combine(sourcePathParent, @"Gemensamma filer");
                 String sourcePathDefComp = System.IO.Path.Combine(sourcePathParent, @"Företag");
 
@@ -905,8 +903,8 @@ namespace Addon.Administration
                 }
 
                 // The share is looked up by the parent folder of the CommonApp path.
-                Share appAppShare = FileSystemUtility.FindShareByFolder(Path.GetDirectoryName(GetCommonAppPathFromReg));
-                if (appAppShare != null)
+                Share commonAppShare = FileSystemUtility.FindShareByFolder(Path.GetDirectoryName(GetCommonAppPathFromReg));
+                if (commonAppShare != null)
                 {
                     RegistryKey userKeyRoot = SystemUtility.GetCurrentUserSoftwareKey32();
                     if (userKeyRoot != null)
@@ -922,7 +920,7 @@ namespace Addon.Administration
                         }
 
                         // Only the subkey's existence marks the flag; no values are written to it.
-                        RegistryKey braneliaUserRegKeyShareExists = braneliaUserRegKey.CreateSubKey(@"ShareExists");
+                        braneliaUserRegKey.CreateSubKey(@"ShareExists");
 
                         Logger.LogInfo("WriteShareExistsToReg: Wrote ShareExists to registry");
                     }
@@ -973,7 +971,7 @@ namespace Addon.Administration
                         braneliaUserRegKey = userKeyRoot.OpenSubKey(@"Scandinavian PC Systems", true);
                     }
 
-                    RegistryKey braneliaUserRegKeyShareExists = braneliaUserRegKey.CreateSubKey(@"AdminInstBackup");
+                    braneliaUserRegKey.CreateSubKey(@"AdminInstBackup");
 
                     Logger.LogInfo("WriteInstBackupFlagToReg: Wrote AdminInstBackup to registry");
                 }
@@ -1046,8 +1044,8 @@ namespace Addon.Administration
                         if (!share.HasValue)
                         {
                             Logger.LogInfo("Share registry key is missing. Checking for actual share.");
-                            Share appAppShare = FileSystemUtility.FindShare(AdminGuiFactory.AppDataShareName);
-                            if (appAppShare != null)
+                            Share appDataShare = FileSystemUtility.FindShare(AdminGuiFactory.AppDataShareName);
+                            if (appDataShare != null)
                             {
                                 retInstalledType = InstalledType.ServerWithShare;
                             }

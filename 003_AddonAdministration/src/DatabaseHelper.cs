@@ -135,24 +135,24 @@ namespace Addon.Administration
 
             try
             {
-                var safWinHelper = System.Reflection.Assembly.LoadFrom(pathToSafWinHelperDll);
+                var safWinHelper = Assembly.LoadFrom(pathToSafWinHelperDll);
                 // GetTypes forces every type to load, so a missing dependency of the helper throws
                 // here, before any method is invoked.
                 safWinHelper.GetTypes();
                 // GetType returns null for an unknown name, and GetMethod then throws. The catch
                 // below turns that into a log entry.
-                var safWind = safWinHelper.GetType("SafWinHelper.WindowsPerm");
-                var methodSetupDefaultGroup = safWind.GetMethod("SetupDefaultGroup");
+                var windowsPermType = safWinHelper.GetType("SafWinHelper.WindowsPerm");
+                var methodSetupDefaultGroup = windowsPermType.GetMethod("SetupDefaultGroup");
                 if (methodSetupDefaultGroup == null)
                 {
                     throw new Exception("ConnectToDatabase: SetupDefaultGroup method does not exists.");
                 }
 
-                var test = Activator.CreateInstance(safWind);
+                var windowsPerm = Activator.CreateInstance(windowsPermType);
                 object[] args = { "" };
                 // Reflection copies ref and out parameter values back into args, so args[0] may
                 // differ from "" after this call.
-                methodSetupDefaultGroup.Invoke(test, args);
+                methodSetupDefaultGroup.Invoke(windowsPerm, args);
 
                 //Calling database scripts
                 object[] parameter = new object[]{String.Format("(local)\\{0}", GetInstanceName()), dbCommon, args.GetValue(0)};

@@ -220,7 +220,7 @@ namespace Addon.Administration
 						if (!string.IsNullOrEmpty(pathTarget) && !string.IsNullOrEmpty(pathSource))
 						{
 							GlobalState.Instance.Results.Issues.Add(AdminIssueFactory.CreateIssue(AdminIssueFactory.AdminIssueType.DatabaseFilesMoved, 1));
-							Logger.LogInfo(string.Format("Database files have been moved to {0}", pathTarget.ToString()));
+							Logger.LogInfo(string.Format("Database files have been moved to {0}", pathTarget));
 						}
 					}
 					else

@@ -62,13 +62,13 @@ namespace Addon.Administration
 							if (!commonAppDir.EndsWith(@"\")) commonAppDir += @"\";
 
 							string fileName = GetExeFileName();
-							string localMachineSoftware = @"Microsoft\Windows\CurrentVersion\App Paths\";
+							string appPaths = @"Microsoft\Windows\CurrentVersion\App Paths\";
 
 							try
 							{
 								// The key is opened writable in the 32-bit registry view. If it is
 								// missing, nothing is changed, and no issue is added.
-								RegistryKey BRANELIAKey = SystemUtility.GetLocalMachineSoftwareKey32().OpenSubKey(localMachineSoftware + fileName, true);
+								RegistryKey BRANELIAKey = SystemUtility.GetLocalMachineSoftwareKey32().OpenSubKey(appPaths + fileName, true);
 
 								if (BRANELIAKey != null)
 								{

@@ -104,7 +104,7 @@ namespace Addon.Administration
 
 								Directory.Move(pathSource, pathBackup);
 
-								Logger.LogInfo(string.Format("Old database files moved to folder {0}", pathBackup.ToString()));
+								Logger.LogInfo(string.Format("Old database files moved to folder {0}", pathBackup));
 							}
 							else
 							{

@@ -38,7 +38,7 @@ namespace Addon.Administration
 
 					try
 					{
-						RegistryKey BRANELIAKey = localMachine.OpenSubKey(microsoftWindowsCurrentVersionSharedDLLs);
+						RegistryKey sharedDllsKey = localMachine.OpenSubKey(microsoftWindowsCurrentVersionSharedDLLs);
 
 						// Unregister smi32.exe
 						string filename32 = "smi32.exe";
@@ -47,7 +47,7 @@ namespace Addon.Administration
 						{
 							// A missing value makes the cast throw. That case is logged and the
 							// unregister is skipped.
-							int refCounter32 = (int)BRANELIAKey.GetValue(configSmiPath + filename32);
+							int refCounter32 = (int)sharedDllsKey.GetValue(configSmiPath + filename32);
 
 							// The shared-DLL reference count is 1, so this product is the last
 							// user and the COM server can be unregistered.
@@ -69,7 +69,7 @@ namespace Addon.Administration
 
 							try
 							{
-								int refCounter64 = (int)BRANELIAKey.GetValue(configSmiPath + filename64);
+								int refCounter64 = (int)sharedDllsKey.GetValue(configSmiPath + filename64);
 
 								if (refCounter64 == 1) // Read from registry
 								{
@@ -81,7 +81,7 @@ namespace Addon.Administration
 								Logger.LogError("Exception getting reference counter for smi64.exe from registry.\n{0}", exc.ToString());
 							}
 						}
-						BRANELIAKey.Close();
+						sharedDllsKey.Close();
 					}
 					catch (Exception exc)
 					{

@@ -8,7 +8,7 @@ namespace Addon.Administration
     class RepairDatabaseTask : AdministrationBaseTask
     {
         
-        public override TeldaLin.Assist.Client.Utilities.TaskType TaskType
+        public override TaskType TaskType
         {
             get { return TaskType.RepairDatabase; }
         }
@@ -19,32 +19,32 @@ namespace Addon.Administration
         /// </summary>
         public static void PerformInstall(AdministrationBaseTask task)
         {
-            var config = string.Empty;
-            var dbCommune = string.Empty;
-            var ordinary = "";
-            var empty = "";
+            var ovnbolPrefix = string.Empty;
+            var dbCommon = string.Empty;
+            var commonAppPath = "";
+            var ignore = "";
             // Only the second path is used. The other three outputs share one variable and are
             // discarded. The path is concatenated directly, so it must end with a separator.
-            task.GetRegistryPaths(ref empty, ref ordinary, ref empty, ref empty);
-            string pathToSafPerlDll = ordinary + "SafSQLProcedures.dll";
+            task.GetRegistryPaths(ref ignore, ref commonAppPath, ref ignore, ref ignore);
+            string pathToSafSqlProceduresDll = commonAppPath + "SafSQLProcedures.dll";
 
-            // An unlisted variant leaves config empty, and the demo-only repair would then match
+            // An unlisted variant leaves ovnbolPrefix empty, and the demo-only repair would then match
             // every database.
             switch (task.Variant)
             {
                 case AdmVariant.Administration:
-                    dbCommune = "SPCSADM_COMMON";
-                    config = "BRANELIA_Adm_Ovnbol";
+                    dbCommon = "SPCSADM_COMMON";
+                    ovnbolPrefix = "BRANELIA_Adm_Ovnbol";
                     break;
 
                 case AdmVariant.Fakturering:
-                    dbCommune = "SPCSFKT_COMMON";
-                    config = "BRANELIA_Fkt_Övningsbolaget";
+                    dbCommon = "SPCSFKT_COMMON";
+                    ovnbolPrefix = "BRANELIA_Fkt_Övningsbolaget";
                     break;
 
                 case AdmVariant.Forening:
-                    dbCommune = "SPCSFOR_COMMON";
-                    config = "BRANELIA_For_Idrfor";
+                    dbCommon = "SPCSFOR_COMMON";
+                    ovnbolPrefix = "BRANELIA_For_Idrfor";
                     break;
             }
 
@@ -53,12 +53,12 @@ namespace Addon.Administration
             if (GlobalState.Instance.SelectedTaskType == TaskType.RepairDatabase)
             {
                 Logger.LogInfo("RepairDatabase: Repairing all databases.");
-                DatabaseHelper.RepairDatabases(pathToSafPerlDll, dbCommune);
+                DatabaseHelper.RepairDatabases(pathToSafSqlProceduresDll, dbCommon);
             }
             else
             {
                 Logger.LogInfo("RepairOvnbolDatabases: Repairing Ovnbol databases only.");
-                DatabaseHelper.RepairOvnbolDatabases(config, pathToSafPerlDll);
+                DatabaseHelper.RepairOvnbolDatabases(ovnbolPrefix, pathToSafSqlProceduresDll);
             }
         }
 

@@ -29,14 +29,13 @@ namespace Addon.Administration
                 Waiter waiter = new Waiter();
                 waiter.Start();
                 SetStatus(AdminGuiFactory.SectionSupportBaseData, StatusTypes.inProgress);
-                MessageBoxButtons btns = System.Windows.Forms.MessageBoxButtons.OKCancel;
                 string msg = AdminGuiFactory.DataCollectionApprovalMessage.Replace("\\n", "\n");
                 // A throwaway topmost form is the owner so the consent dialog appears above other
                 // windows; Cancel aborts before anything is collected.
                 DialogResult approval;
                 using (Form owner = new Form() { TopMost = true })
                 {
-                    approval = MessageBox.Show(owner, msg, GlobalState.Instance.ProductTitle, btns, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x40000);
+                    approval = MessageBox.Show(owner, msg, GlobalState.Instance.ProductTitle, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0x40000);
                 }
                 if (approval == DialogResult.Cancel)
                 {
@@ -81,8 +80,8 @@ namespace Addon.Administration
 
                 // The parent of the system directory is the Windows folder, where the ini files
                 // below are looked for.
-                string pfRoot = Path.GetDirectoryName(Environment.SystemDirectory);
-                GlobalState.Instance.SupportFile.AddFiles(pfRoot, "kundkort.ini");
+                string windowsFolder = Path.GetDirectoryName(Environment.SystemDirectory);
+                GlobalState.Instance.SupportFile.AddFiles(windowsFolder, "kundkort.ini");
                 // Both the 32-bit redirected and native update keys are added because either may
                 // hold the data depending on bitness.
                 GlobalState.Instance.SupportFile.AddKey(Registry.LocalMachine, @"SOFTWARE\Wow6432Node\Galbemex Branelia\Galbemex Update");
@@ -136,7 +135,6 @@ namespace Addon.Administration
                     string locBackupPath = "";
                     string braneliaDataPath = "";
 
-#pragma warning disable 219
                     // The waiter is passed by reference so the callee can restart or pause it
                     // between lookups.
                     GetWhereIsPaths(ref braneliaDataPath, ref braneliaFilesPath, ref locBackupPath, ref waiter);
@@ -181,21 +179,21 @@ namespace Addon.Administration
                 var dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), subFolder);
                 // The shared-files folder is passed in the commonFilesPath slot and the data
                 // folder in the iniPath slot, so each gets that slot's file patterns.
-                var dataFolder64 = Path.Combine(dataFolder, "Gemensamma Filer");
+                var commonFilesFolder = Path.Combine(dataFolder, "Gemensamma Filer");
 
-                ListFolderContent(productFolder, dataFolder64, dataFolder);
+                ListFolderContent(productFolder, commonFilesFolder, dataFolder);
                 waiter.Wait(5000);
 
                 switch(Variant)
                 {
                     case AdmVariant.Administration:
-                        GlobalState.Instance.SupportFile.AddFiles(pfRoot, "spcsadm.ini");
+                        GlobalState.Instance.SupportFile.AddFiles(windowsFolder, "spcsadm.ini");
                         break;
                     case AdmVariant.Fakturering:
-                        GlobalState.Instance.SupportFile.AddFiles(pfRoot, "spcsfkt.ini");
+                        GlobalState.Instance.SupportFile.AddFiles(windowsFolder, "spcsfkt.ini");
                         break;
                     case AdmVariant.Forening:
-                        GlobalState.Instance.SupportFile.AddFiles(pfRoot, "spcsfor.ini");
+                        GlobalState.Instance.SupportFile.AddFiles(windowsFolder, "spcsfor.ini");
                         break;
                 }
 
