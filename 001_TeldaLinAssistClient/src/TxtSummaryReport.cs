@@ -80,11 +80,11 @@ namespace TeldaLin.Assist.Client
                 // WriteAllLines ends the last line with a newline, so the appended log text starts
                 // on its own line under the log title.
                 File.WriteAllLines(fileName, listOfLines);
-                File.AppendAllText(fileName, TeldaLin.Assist.Core.Logger.Instance.ToString());
+                File.AppendAllText(fileName, Logger.Instance.ToString());
             }
             catch (Exception ex)
             {
-                TeldaLin.Assist.Core.Logger.Log(string.Format("TxtSummaryReport-Generate: Exception: {0}", ex.ToString()));
+                Logger.Log(string.Format("TxtSummaryReport-Generate: Exception: {0}", ex.ToString()));
             }
         }
 

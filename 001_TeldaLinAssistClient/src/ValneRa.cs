@@ -151,7 +151,7 @@ namespace TeldaLin.Assist.Client
             {
                 // The log goes to the temp folder after a normal close or an exception. It is not
                 // written on the earlier returns.
-                Logger.Instance.Save(System.IO.Path.GetTempPath(), "ValneRa " + TeldaLin.Assist.Client.Utilities.GlobalState.Instance.ProductTitle, false);
+                Logger.Instance.Save(System.IO.Path.GetTempPath(), "ValneRa " + GlobalState.Instance.ProductTitle, false);
             }
         }
 
