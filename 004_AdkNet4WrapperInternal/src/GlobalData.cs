@@ -5,8 +5,7 @@ namespace AdkNet4Wrapper.Internal
 {
 	internal class GlobalData 
 	{
-		public GlobalData() : base() {
-			return;
+		public GlobalData() {
 		}
 		/// <summary>
 		/// One process-wide slot; assigning replaces any earlier callback, null when unset.

@@ -28,8 +28,7 @@ namespace LanvoRo.Utils
         static string GetConfigurationFilePath()
         {
             // The file sits beside the program, not in the working directory.
-            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationFileName);
-            return path;
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationFileName);
         }
 
         public void AddCompany(Company companyConfig)

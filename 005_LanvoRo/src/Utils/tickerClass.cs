@@ -11,7 +11,7 @@ namespace LanvoRo.Utils
         /// </summary>
         public static void StartTime()
         {
-           _timer = new System.Timers.Timer(3000);
+           _timer = new Timer(3000);
             _timer.Enabled = true;
             _timer.Start();
         }

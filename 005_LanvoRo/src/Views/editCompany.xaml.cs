@@ -48,9 +48,9 @@ namespace LanvoRo.Views
                     }
                 }
             }
-            catch (Exception ss)
+            catch (Exception ex)
             {
-                MessageBox.Show("error" + ss.ToString());
+                MessageBox.Show("error" + ex.ToString());
 
             }
 
@@ -66,18 +66,18 @@ namespace LanvoRo.Views
             {
                 // Matching is on CompanyName, so if two companies share a name, the first one
                 // found is shown.
-                var jill = App.ConfigRepository.Companies.First(x => x.CompanyName == ActiveCompany);
-                this.CompanyNameTextBox.Text = jill.CompanyName;
-                this.ApiUrlTextBox.Text = jill.ApiUrl;
-                this.ApiKeyTextBox.Text = jill.ApiToken;
+                var company = App.ConfigRepository.Companies.First(x => x.CompanyName == ActiveCompany);
+                this.CompanyNameTextBox.Text = company.CompanyName;
+                this.ApiUrlTextBox.Text = company.ApiUrl;
+                this.ApiKeyTextBox.Text = company.ApiToken;
 
-                this.CommonFilePathTextBox.Text = jill.CommonFilePath;
-                this.CompanyFilePathTextBox.Text = jill.CompanyFilePath;
-                this.DocumentFilePathTextBox.Text = jill.DocumentFilePath;
+                this.CommonFilePathTextBox.Text = company.CommonFilePath;
+                this.CompanyFilePathTextBox.Text = company.CompanyFilePath;
+                this.DocumentFilePathTextBox.Text = company.DocumentFilePath;
 
-                this.GalbemexUserNameTextBox.Text = jill.GalbemexUsername;
+                this.GalbemexUserNameTextBox.Text = company.GalbemexUsername;
                 // The stored Galbemex password goes back into the PasswordBox as plain text.
-                this.GalbemexPasswordTextBox.Password = jill.GalbemexPassword;
+                this.GalbemexPasswordTextBox.Password = company.GalbemexPassword;
 
             }
         }
@@ -339,8 +339,7 @@ namespace LanvoRo.Views
 
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
-                    string path = fbd.SelectedPath;
-                    this.CommonFilePathTextBox.Text = path;
+                    this.CommonFilePathTextBox.Text = fbd.SelectedPath;
                 }
             }
         }
@@ -353,8 +352,7 @@ namespace LanvoRo.Views
 
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
-                    string path = fbd.SelectedPath;
-                    this.CompanyFilePathTextBox.Text = path;
+                    this.CompanyFilePathTextBox.Text = fbd.SelectedPath;
                 }
             }
         }
@@ -367,8 +365,7 @@ namespace LanvoRo.Views
 
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
-                    string path = fbd.SelectedPath;
-                    this.DocumentFilePathTextBox.Text = path;
+                    this.DocumentFilePathTextBox.Text = fbd.SelectedPath;
                 }
             }
         }
@@ -393,13 +390,12 @@ namespace LanvoRo.Views
         }
 
         /// <summary>
-        /// The parameter names are those of the text boxes, but they hold the boxes' values. A
-        /// failed login shows nothing here and leaves LoggedInOK false.
+        /// A failed login shows nothing here and leaves LoggedInOK false.
         /// </summary>
-        public void LoginToGalbemex(string CommonFilePathTextBox, string CompanyFilePathTextBox, string GalbemexUserNameTextBoxx, string GalbemexPasswordTextBoxx)
+        public void LoginToGalbemex(string commonFilePath, string companyFilePath, string galbemexUsername, string galbemexPassword)
         {
 
-            if (ConnectToGalbemex.ConnectGalbemexADK(CommonFilePathTextBox, CompanyFilePathTextBox, GalbemexUserNameTextBoxx, GalbemexPasswordTextBoxx))
+            if (ConnectToGalbemex.ConnectGalbemexADK(commonFilePath, companyFilePath, galbemexUsername, galbemexPassword))
             {
                 this.Editsbutton.IsEnabled = false;
                 this.Editsbutton.Visibility = Visibility.Hidden;

@@ -144,7 +144,7 @@ namespace LanvoRo.Views
         public static bool ChangeServiceAccountInfo(string serviceName, string username, string password)
         {
             IntPtr scman = IntPtr.Zero;
-            IntPtr hwnd = IntPtr.Zero;
+            IntPtr serviceHandle = IntPtr.Zero;
             try
             {
 
@@ -154,19 +154,19 @@ namespace LanvoRo.Views
 
                     throw new ExternalException("Open Service Manager Error");
 
-                hwnd = OpenService(scman, serviceName, SERVICE_QUERY_CONFIG | SERVICE_CHANGE_CONFIG);
+                serviceHandle = OpenService(scman, serviceName, SERVICE_QUERY_CONFIG | SERVICE_CHANGE_CONFIG);
 
-                if (hwnd == IntPtr.Zero)
+                if (serviceHandle == IntPtr.Zero)
 
                     throw new ExternalException("Open Service Error");
 
-                if (!ChangeServiceConfig(hwnd, SERVICE_NO_CHANGE, SERVICE_NO_CHANGE, SERVICE_NO_CHANGE, null, null, IntPtr.Zero, null, username, password, null))
+                if (!ChangeServiceConfig(serviceHandle, SERVICE_NO_CHANGE, SERVICE_NO_CHANGE, SERVICE_NO_CHANGE, null, null, IntPtr.Zero, null, username, password, null))
                 {
                     // The last Win32 error has to be read right after the failing call, before any
                     // other API call replaces it.
-                    var sdf = new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
+                    var win32Error = new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
 
-                    throw new ExternalException("Could not change user account and password: " + sdf.Message);
+                    throw new ExternalException("Could not change user account and password: " + win32Error.Message);
 
                 }
                 Console.WriteLine("Service account information changed successfully");
@@ -183,7 +183,7 @@ namespace LanvoRo.Views
             finally
             {
                 // Closing a zero handle only fails, so no check is needed.
-                CloseServiceHandle(hwnd);
+                CloseServiceHandle(serviceHandle);
                 CloseServiceHandle(scman);
             }
         }
